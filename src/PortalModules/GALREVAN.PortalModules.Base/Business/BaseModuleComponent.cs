@@ -5,6 +5,7 @@ using GALREVAN.Framework.Cache;
 using GALREVAN.Framework.Entities.Metadata;
 using GALREVAN.Framework.MvcModules;
 using GALREVAN.PortalModules.Base.Helper;
+using GALREVAN.PortalModules.Base.Models;
 using GALREVAN.PortalMVC.Business;
 using System.ComponentModel;
 using System;
@@ -152,11 +153,11 @@ namespace GALREVAN.PortalModules.Base.Business
             }
         }
 
-        protected virtual Guid? GetUserFullName()
+        protected virtual string GetUserFullName()
         {
             try
             {
-                return (HttpContext?.User.Claims).GetGuidClaim(ClaimConstants.FULL_NAME);
+                return HttpContext?.User.FindFirst(ClaimConstants.FULL_NAME)?.Value;
             }
             catch (Exception)
             {

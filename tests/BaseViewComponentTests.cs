@@ -125,17 +125,18 @@ namespace GALREVAN.PortalModules.Tests
             public int Days { get; set; }
             public bool Metric { get; set; }
             public string City { get; set; }
+            public int? Hours { get; set; }
             public string Unit => "celsius";
         }
 
         [Fact]
         public void GetModuleSetting_FillsWritablePropertiesFromPrefixedFields()
         {
-            var config = new List<MetaField> { Field("Weather.Days", "3"), Field("Weather.Metric", "true"), Field("Weather.Unit", "kelvin") };
+            var config = new List<MetaField> { Field("Weather.Days", "3"), Field("Weather.Metric", "true"), Field("Weather.Unit", "kelvin"), Field("Weather.Hours", "6") };
             var module = new TestModule();
 
             var settings = module.GetModuleSetting<WeatherSettings>(config, "Weather.");
-            Assert.Equal((3, true, null, "celsius"), (settings.Days, settings.Metric, settings.City, settings.Unit));
+            Assert.Equal((3, true, null, 6, "celsius"), (settings.Days, settings.Metric, settings.City, settings.Hours, settings.Unit));
 
             var filled = module.GetModuleSetting(config, new WeatherSettings { City = "Hanoi" }, "Weather.");
             Assert.Equal((3, "Hanoi"), (filled.Days, filled.City));
@@ -210,6 +211,7 @@ namespace GALREVAN.PortalModules.Tests
         [Theory]
         [InlineData("{\"Title\":")]
         [InlineData(null)]
+        [InlineData("null")]
         public async Task InvokeAsync_RendersAnEmptyModuleForBadJson(string json)
         {
             var model = Assert.IsType<ModuleViewModel>((await Invoke(json)).ViewData.Model);
@@ -220,10 +222,12 @@ namespace GALREVAN.PortalModules.Tests
         [Fact]
         public async Task InvokeAsync_LeavesPluginDataEmptyForAnUnknownModuleCode()
         {
-            var result = await Invoke("{\"Title\":\"Weather\",\"ModuleConfig\":[{\"FieldName\":\"ModuleCode\",\"FieldValues\":\"NoSuchModule\"}]}");
+            var result = await Invoke("{\"Title\":\"Weather\",\"ModuleConfig\":[{\"FieldName\":\"ModuleCode\",\"FieldValues\":\"NoSuchModule\"}," +
+                                      "{\"FieldName\":\"ModulePath\",\"FieldValues\":\"~/Views/Weather/Today\"}]}");
 
             var model = (ModuleViewModel)result.ViewData.Model;
-            Assert.Equal(("Weather", null), (model.Title, model.PluginData));
+            Assert.Equal(("Weather", null, "~/Views/Weather/Today.cshtml"), (model.Title, model.PluginData, result.ViewName));
+            Assert.NotNull(model.ErrorMessage);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace GALREVAN.PortalModules.Base.Business
                 if (string.IsNullOrEmpty(value)) continue;
                 var converter = TypeDescriptor.GetConverter(pInfo.PropertyType);
                 object convertValue = converter.ConvertFromString(value);
-                pInfo.SetValue(result, Convert.ChangeType(convertValue, pInfo.PropertyType));
+                pInfo.SetValue(result, Convert.ChangeType(convertValue, Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType));
             }
             return result;
         }
@@ -72,7 +72,7 @@ namespace GALREVAN.PortalModules.Base.Business
                 if (string.IsNullOrEmpty(value)) continue;
                 var converter = TypeDescriptor.GetConverter(pInfo.PropertyType);
                 object convertValue = converter.ConvertFromString(value);
-                pInfo.SetValue(result, Convert.ChangeType(convertValue, pInfo.PropertyType));
+                pInfo.SetValue(result, Convert.ChangeType(convertValue, Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType));
             }
             return result;
         }
@@ -226,22 +226,13 @@ namespace GALREVAN.PortalModules.Base.Business
             var viewModel = new ModuleViewModel();
             try
             {
-                viewModel = JsonConvert.DeserializeObject<ModuleViewModel>(moduleViewModel);
+                viewModel = JsonConvert.DeserializeObject<ModuleViewModel>(moduleViewModel) ?? viewModel;
                 var moduleConfig = viewModel.ModuleConfig;
                 if (moduleConfig != null)
                 {
                     viewModel.ModuleConfig = moduleConfig;
                     var modulePath = GetMetaFieldValue(moduleConfig, "ModulePath");
                     var moduleCode = GetMetaFieldValue(moduleConfig, "ModuleCode");
-                    if (!string.IsNullOrEmpty(moduleCode))
-                    {
-                        viewModel.ModuleName = moduleCode;
-                        var plugin = _pluginCatalog.Get(moduleCode, Version.Parse("1.0.0.0"));
-                        var module = _serviceProvider.Create<IModuleBase>(plugin);
-                        List<MetaField> result = await module.DoLogic(moduleConfig);
-                        viewModel.PluginData = result;
-                    }
-
                     if (!string.IsNullOrEmpty(modulePath))
                     {
                         viewModel.ModulePath = modulePath;
@@ -250,11 +241,20 @@ namespace GALREVAN.PortalModules.Base.Business
                             viewModel.ModulePath += ".cshtml";
                         }
                     }
+
+                    if (!string.IsNullOrEmpty(moduleCode))
+                    {
+                        viewModel.ModuleName = moduleCode;
+                        var plugin = _pluginCatalog.Get(moduleCode, Version.Parse("1.0.0.0"));
+                        var module = _serviceProvider.Create<IModuleBase>(plugin);
+                        List<MetaField> result = await module.DoLogic(moduleConfig);
+                        viewModel.PluginData = result;
+                    }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                viewModel.ErrorMessage = ex.Message;
             }
             return viewModel;
         }

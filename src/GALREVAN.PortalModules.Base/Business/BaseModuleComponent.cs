@@ -35,7 +35,7 @@ namespace GALREVAN.PortalModules.Base.Business
             _pluginCatalog = pluginCatalog;
             _portalSettingService = portalSettingService;
             _tenantSetting = tenantSetting;
-            _cacheService = (ICacheService)_serviceProvider.GetService(typeof(ICacheService));
+            _cacheService = _serviceProvider.GetService<ICacheService>();
         }
 
         /// <summary>
@@ -230,7 +230,6 @@ namespace GALREVAN.PortalModules.Base.Business
                 var moduleConfig = viewModel.ModuleConfig;
                 if (moduleConfig != null)
                 {
-                    viewModel.ModuleConfig = moduleConfig;
                     var modulePath = GetMetaFieldValue(moduleConfig, "ModulePath");
                     var moduleCode = GetMetaFieldValue(moduleConfig, "ModuleCode");
                     if (!string.IsNullOrEmpty(modulePath))
@@ -247,8 +246,7 @@ namespace GALREVAN.PortalModules.Base.Business
                         viewModel.ModuleName = moduleCode;
                         var plugin = _pluginCatalog.Get(moduleCode, Version.Parse("1.0.0.0"));
                         var module = _serviceProvider.Create<IModuleBase>(plugin);
-                        List<MetaField> result = await module.DoLogic(moduleConfig);
-                        viewModel.PluginData = result;
+                        viewModel.PluginData = await module.DoLogic(moduleConfig);
                     }
                 }
             }
